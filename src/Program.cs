@@ -59,9 +59,7 @@ namespace RemovePJCorrLogExchangeAddin
             }
             catch (Win32Exception ex)
             {
-                // ErrorCode is the HRESULT from the base exception, not NativeErrorCode, so the
-                // number shown is not the Win32 error code.
-                Int32 lErrorCode = ex.ErrorCode;
+                Int32 lErrorCode = ex.NativeErrorCode;
                 MessageBox.Show(string.Format( MSG_PROBLEM_MSIEXEC, lErrorCode.ToString() ), MSG_PROBLEM_MSIEXEC_TITLE );
                 return;
             }
