@@ -51,12 +51,13 @@ namespace RemovePJCorrLogExchangeAddin.Tests
         {
             string lDir = NewDirectory();
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs/msiexec.exe"), lDir + "/msiexec.exe");
+            string lLog = lDir + "/msiexec.log";
             new Program().doLaunchPJPatchUninstall(lDir);
-            for (int lWait = 0; lWait < 100 && false == File.Exists(lDir + "/msiexec.log"); lWait++)
+            for (int lWait = 0; lWait < 100 && false == File.Exists(lLog); lWait++)
             {
                 Thread.Sleep(100);
             }
-            Assert.Equal("/x " + Program.PJ_CORR_LOG_EXCHANGE_ADDIN_GUID + " /qn\n", File.ReadAllText(lDir + "/msiexec.log"));
+            Assert.Equal("/x " + Program.PJ_CORR_LOG_EXCHANGE_ADDIN_GUID + " /qn\n", File.ReadAllText(lLog));
         }
 
         [Fact]
