@@ -59,8 +59,7 @@ namespace RemovePJCorrLogExchangeAddin
             }
             catch (Win32Exception ex)
             {
-                Int32 lErrorCode = ex.NativeErrorCode;
-                MessageBox.Show(string.Format( MSG_PROBLEM_MSIEXEC, lErrorCode.ToString() ), MSG_PROBLEM_MSIEXEC_TITLE );
+                MessageBox.Show(string.Format( MSG_PROBLEM_MSIEXEC, ex.NativeErrorCode ), MSG_PROBLEM_MSIEXEC_TITLE );
                 return;
             }
         }
